@@ -63,17 +63,19 @@ namespace StPlayer {
         }
 
         /// <summary>
-        /// Lays the video window below the command bar, or over all but panel2 while it is hidden.
+        /// Lays the video window below the command bar; in full screen over all but the bottom,
+        /// where the command bar is shown, so that the video keeps its place.
         /// </summary>
         private void LayoutForms() {
             Size size = this.ClientSize;
-            int top = 2 * this.Indent + this.ControlBoxHeight;
-            this.commandForm.Bounds = new Rectangle( this.Indent, this.Indent, size.Width - 2 * this.Indent, this.ControlBoxHeight );
+            int bar = 2 * this.Indent + this.ControlBoxHeight;
+            int top = this.fullScreen ? 0 : bar;
+            int margin = this.fullScreen ? 0 : this.Indent;
+            int bottom = this.fullScreen && this.commandForm.Visible ? bar : this.Indent;
+            this.commandForm.Bounds = new Rectangle( this.Indent, this.fullScreen ? size.Height - bar + this.Indent : this.Indent,
+                size.Width - 2 * this.Indent, this.ControlBoxHeight );
             this.panel2.Bounds = new Rectangle( 0, size.Height - this.Indent, size.Width, this.Indent );
-            Rectangle video = this.commandForm.Visible
-                ? new Rectangle( this.Indent, top, size.Width - 2 * this.Indent, size.Height - top - this.Indent )
-                : new Rectangle( 0, 0, size.Width, size.Height - this.Indent );
-            this.BaseForm.Bounds = this.RectangleToScreen( video );
+            this.BaseForm.Bounds = this.RectangleToScreen( new Rectangle( margin, top, size.Width - 2 * margin, size.Height - top - bottom ) );
         }
 
         public void btnPlay_Click( object sender, EventArgs e ) {

@@ -46,7 +46,7 @@ namespace StPlayer {
             foreach (Control video in new Control[] { this._player, this._backPanel }) {
                 Send( video, Api.WindowMessage.WM_LBUTTONDOWN );
                 Assert.True( this._form.commandForm.Visible );
-                Assert.True( this._form.BaseForm.Top >= this._form.RectangleToScreen( this._form.commandForm.Bounds ).Bottom );
+                Assert.True( this._form.BaseForm.Bottom <= this._form.RectangleToScreen( this._form.commandForm.Bounds ).Top );
 
                 Send( video, Api.WindowMessage.WM_LBUTTONDOWN, 200, 200 );
                 Assert.False( this._form.commandForm.Visible );
