@@ -26,10 +26,10 @@ namespace StPlayer {
         public static extern void DragAcceptFiles( IntPtr hWnd, bool accept );
 
         [DllImport( "shell32.dll", CharSet = CharSet.Unicode )]
-        public static extern int DragQueryFile( uint hDrop, int iFile, StringBuilder lpszFile, int cch );
+        public static extern int DragQueryFile( IntPtr hDrop, int iFile, StringBuilder lpszFile, int cch );
 
         [DllImport( "shell32.dll" )]
-        public static extern void DragFinish( uint hDrop );
+        public static extern void DragFinish( IntPtr hDrop );
 
         /// <summary>
         /// Tells whether the current mouse message was made by a touch screen.

@@ -48,9 +48,7 @@ namespace StPlayer {
             switch (m.Msg) {
                 // Drag and drop
                 case (int)Api.WindowMessage.WM_DROPFILES:
-                    // The drop handle is truncated to 32 bits here, so it is only valid while
-                    // handles fit in that range.
-                    uint hFile = (uint)m.WParam;
+                    IntPtr hFile = m.WParam;
                     // Get the number of files dropped to the form
                     int count = Api.DragQueryFile( hFile, -1, null, 0 );
 
