@@ -48,9 +48,9 @@ namespace StPlayer {
             switch (m.Msg) {
                 // Drag and drop
                 case (int)Api.WindowMessage.WM_DROPFILES:
-                    IntPtr hFile = m.WParam;
+                    IntPtr hDrop = m.WParam;
                     // Get the number of files dropped to the form
-                    int count = Api.DragQueryFile( hFile, -1, null, 0 );
+                    int count = Api.DragQueryFile( hDrop, -1, null, 0 );
 
                     // One file is dropped do the form
                     if ( count == 1 ) {
@@ -60,11 +60,11 @@ namespace StPlayer {
 
                         StringBuilder builder = new StringBuilder( 260 );
                         // The buffer holds 260 characters, so a longer path comes back truncated.
-                        Api.DragQueryFile( hFile, 0, builder, 260 );
+                        Api.DragQueryFile( hDrop, 0, builder, 260 );
                         aFile = builder.ToString();
                         // DragFinish must come after the last DragQueryFile, because it frees the
                         // drop data; with a count of zero it is never called.
-                        Api.DragFinish( hFile );
+                        Api.DragFinish( hDrop );
 
                         // Add all files in the specified directory
                         this._parentForm.GetAllFilesOfFolder( aFile );
@@ -77,10 +77,10 @@ namespace StPlayer {
                             // The builder is reused for each index, which works because
                             // DragQueryFile overwrites the buffer and ToString copies the current
                             // contents.
-                            Api.DragQueryFile( hFile, i, builder, 260 );
+                            Api.DragQueryFile( hDrop, i, builder, 260 );
                             droppedFiles[ i ] = builder.ToString();
                         }
-                        Api.DragFinish( hFile );
+                        Api.DragFinish( hDrop );
                         this._parentForm.AddSelectedFiles( droppedFiles, true );
                     }
                     break;
