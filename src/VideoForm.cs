@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace StPlayer {
     class VideoForm : Form {
         private MainForm _parentForm = null;
-        private IntPtr _mainFormHandle = IntPtr.Zero;
+        private IntPtr _videoFormHandle = IntPtr.Zero;
 
         /// <summary>
         /// The owner is assumed non-null, because key handling and dropped-file handling call it
@@ -35,7 +35,7 @@ namespace StPlayer {
         private void VideoForm_Shown( object sender, EventArgs e ) {
             // The handle is stored here rather than in the constructor, because by Shown the
             // window exists and the handle is final.
-            this._mainFormHandle = this.Handle;
+            this._videoFormHandle = this.Handle;
             this.DragAcceptFiles();
         }
 
@@ -103,7 +103,7 @@ namespace StPlayer {
 
         private void DragAcceptFiles() {
             // Because DragAcceptFiles is not included in .NET Framework, it should be added manually
-            Api.DragAcceptFiles( this._mainFormHandle, true );
+            Api.DragAcceptFiles( this._videoFormHandle, true );
         }
     }
 }
